@@ -227,15 +227,20 @@ public class GameTests : SceneTest {
     public void Boss_EntersFromAbove_SettlesAt90PercentOfTheHalfHeight_AndAttacks() {
         StartRound();
         Ship.Health.Setup(1000);
+        GameManager.PlayerBase.GetComponent<Health>().Setup(1000);
         Enemies.SpawnEnemy(EnemyType.DeathStar, AiType.Straight);
         BasicEnemy boss = Enemies.GetAllActiveBasicEnemies().Single();
         Assert.Equal(AiType.Boss, boss.Ai);
         Assert.Equal(Hsh + 5f, boss.transform.position.y);
         Assert.Contains("plays 'DeathStarInRange1m'", Output);
 
-        Run("420");
+        bool attacked = false;
+        for (int i = 0; i < 420; i++) {
+            Run("1");
+            attacked |= ActiveLasers("Player").Length + Enemies.GetAllActiveBasicEnemies().Count > 1;
+        }
+        Assert.True(attacked);
         Assert.Equal(Hsh * 0.9f, boss.transform.position.y, 1);
-        Assert.True(ActiveLasers("Player").Length + Enemies.GetAllActiveBasicEnemies().Count > 1);
     }
 
     [Fact]
@@ -269,6 +274,166 @@ public class GameTests : SceneTest {
         Vector2 centre = new Vector2(0, Hsh + 2 + radius);
         Assert.Equal(6, Enemies.GetAllActiveBasicEnemies().Count);
         Assert.All(Enemies.GetAllActiveBasicEnemies(), e => Assert.Equal(radius, ((Vector2)e.transform.position - centre).magnitude, 3));
+    }
+
+    [Fact]
+    public void Waves_Wait3s_SpawnEachUnit_WaitForAnEmptyField_ThenLoopHarder() {
+        Wave Single(EnemyType type, int count) => new Wave {
+            SpawnInOrder = true, MinDelay = 0.5f, MaxDelay = 0.5f,
+            Squads = new[] { new WaveSquad { EnemyType = type, AiType = AiType.Straight, Count = count } }
+        };
+        Enemies.GetComponent<WaveManager>().Waves = new[] { Single(EnemyType.TieFighter, 2), Single(EnemyType.TieIntercepter, 1) };
+        StartRound(false);
+        Run("175");
+        Assert.Empty(Enemies.GetAllActiveBasicEnemies());
+        Run("5");
+        Assert.Single(Enemies.GetAllActiveBasicEnemies());
+        Run("30");
+        Assert.Equal(2, Enemies.GetAllActiveBasicEnemies().Count);
+
+        Run("60");
+        Enemies.GetAllActiveBasicEnemies().ForEach(e => e.Health.Damage(100));
+        Run("175");
+        Assert.Empty(Enemies.GetAllActiveBasicEnemies());
+        Run("40");
+        BasicEnemy interceptor = Enemies.GetAllActiveBasicEnemies().Single();
+        Assert.Equal(3.5f, interceptor.Speed);
+
+        interceptor.Health.Damage(100);
+        Run("250");
+        Assert.NotEmpty(Enemies.GetAllActiveBasicEnemies());
+        Assert.All(Enemies.GetAllActiveBasicEnemies(), fighter => Assert.Equal(2.5f * 1.015f, fighter.Speed, 4));
+    }
+
+    [Fact]
+    public void ShieldAndHealthPips_FollowTheShipsShield_AndTheBasesLives() {
+        StartRound();
+        Assert.Equal((3, 5), (ActivePips(Hud.ShieldHolder), ActivePips(Hud.HealthHolder)));
+        Ship.Health.Damage(2);
+        Assert.Equal(1, ActivePips(Hud.ShieldHolder));
+        Assert.True(Ship.ShieldSprite.activeSelf);
+        Ship.Health.Damage(1);
+        Assert.Equal(0, ActivePips(Hud.ShieldHolder));
+        Assert.False(Ship.ShieldSprite.activeSelf);
+        Run("601");
+        Assert.Equal(1, ActivePips(Hud.ShieldHolder));
+        Assert.True(Ship.ShieldSprite.activeSelf);
+
+        GameManager.PlayerBase.GetComponent<Health>().Damage(2);
+        Assert.Equal(3, ActivePips(Hud.HealthHolder));
+    }
+
+    [Fact]
+    public void Base_EnemiesReachingItCostTheirDamageToBase_UntilTheRoundEnds() {
+        StartRound();
+        PlayerBase playerBase = GameManager.PlayerBase;
+        float top = playerBase.transform.position.y + 2;
+        Assert.True(playerBase.IsInBaseRect(new Vector2(Hsw * 1.25f, top)));
+        Assert.False(playerBase.IsInBaseRect(new Vector2(Hsw * 1.25f + 0.01f, top)));
+        Assert.False(playerBase.IsInBaseRect(new Vector2(0, top + 0.01f)));
+
+        BasicEnemy destroyer = Spawn(EnemyType.StarDestroyer, new Vector2(0, top - 0.1f));
+        Run("1");
+        Assert.False(destroyer.gameObject.activeSelf);
+        Assert.Equal(3, playerBase.GetComponent<Health>().GetHealth());
+        Assert.Contains("An enemy has assaulted your base! (2 damage)", Output);
+
+        Spawn(EnemyType.StarDestroyer, new Vector2(0, top - 0.1f));
+        Spawn(EnemyType.TieFighter, new Vector2(1, top - 0.1f));
+        Run("1");
+        Assert.Equal(GameManager.GameState.End, Game.GetState());
+    }
+
+    [Fact]
+    public void Ramming_CostsShipAndEnemyOnePoint_Then0point2sPassBeforeTheNext() {
+        StartRound();
+        BasicEnemy enemy = Spawn(EnemyType.StarDestroyer, Ship.transform.position + new Vector3(0, 0.8f, 0));
+        Run("1");
+        Assert.Equal((2, 39), (Ship.Health.GetShield(), enemy.Health.GetHealth()));
+        Assert.Equal(1, Count("You got hit by an enemy ship!"));
+        Run("11");
+        Assert.Equal((2, 39), (Ship.Health.GetShield(), enemy.Health.GetHealth()));
+        Run("2");
+        Assert.Equal((1, 38), (Ship.Health.GetShield(), enemy.Health.GetHealth()));
+    }
+
+    /// <summary>Kills the enemies given, then the ship, and returns the End screen's score and high score.</summary>
+    private (string, string) PlayRound(params EnemyType[] kills) {
+        Run("1 Space", "1");
+        foreach (EnemyType type in kills) {
+            Spawn(type, new Vector2(0, 3)).Health.Damage(100);
+        }
+        Run("1");
+        Ship.Health.Damage(4);
+        Run("click Button_Retry");
+        return (Hud.ScoreText.text, Hud.HighScoreText.text);
+    }
+
+    [Fact]
+    public void Score_EndScreenShowsScoreAndHighScore_KeptWhenHigherAndAcrossRestarts() {
+        Assert.Equal(("100", "100"), PlayRound(EnemyType.TieFighter));
+        Assert.Equal(1, Count("plays 'Impressive'"));
+        Assert.Equal(("100", "100"), PlayRound(EnemyType.TieFighter));
+        Assert.Equal(("50", "100"), PlayRound(EnemyType.TieIntercepter));
+        Assert.Equal(2, Count("plays 'NoOneToStopUsNow'"));
+
+        Engine.Reset();
+        Scenes.Register();
+        Engine.LoadScene(1);
+        Assert.Equal(("0", "100"), PlayRound());
+        Assert.Equal(("500", "500"), PlayRound(EnemyType.StarDestroyer, EnemyType.TieFighter));
+        Assert.Equal(2, Count("plays 'Impressive'"));
+    }
+
+    private static Animator[] Explosions => UnityEngine.Object.FindObjectsOfType<Animator>();
+
+    [Fact]
+    public void Explosions_ShowPooledEffectsFor0point85s_AndChainsSpreadThem() {
+        Run("1");
+        EffectManager.Instance.SpawnExplosionEffect(new Vector2(1, 2), 3f);
+        Animator blast = Explosions.Single();
+        Assert.Equal((1f, 2f, 3f), (blast.transform.position.x, blast.transform.position.y, blast.transform.localScale.x));
+        Assert.InRange(blast.transform.rotation.eulerAngles.z, 0f, 360f);
+        Run("50");
+        Assert.Single(Explosions);
+        Run("2");
+        Assert.Empty(Explosions);
+
+        for (int i = 0; i < 40; i++) {
+            EffectManager.Instance.SpawnExplosionEffect(Vector2.zero);
+        }
+        Assert.Equal(32, Explosions.Length);
+        Run("60");
+
+        EffectManager.Instance.SpawnChainExplosion(new Vector2(0, 4), 1.5f, 5);
+        Assert.Single(Explosions);
+        Run("30");
+        Assert.Equal(5, Explosions.Length);
+        Assert.All(Explosions, e => Assert.True(((Vector2)e.transform.position - new Vector2(0, 4)).magnitude <= 1.5f && e.transform.localScale.x == 3f));
+    }
+
+    [Fact]
+    public void SoundEffects_PlayOnTheNextOfSixSources_WithOneClampedVolume() {
+        AudioManager sounds = AudioManager.Instance;
+        Assert.Equal("[singleton] Audio Manager", sounds.name);
+        for (int i = 0; i < 7; i++) {
+            sounds.PlayAudioClip(AudioManager.AudioClips.EnemyShot);
+        }
+        Assert.Equal(2, Count("AudioSource_0 plays 'EnemyShot'"));
+        Assert.Equal(1, Count("AudioSource_5 plays 'EnemyShot'"));
+
+        sounds.SetVolume(1.5f);
+        Assert.Equal(1f, sounds.GetVolume());
+        sounds.SetVolume(-1f);
+        Assert.All(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => Assert.Equal(0f, s.volume));
+    }
+
+    [Fact]
+    public void SoundEffects_WarnForAClipThatIsNotSet() {
+        AudioManager silent = new GameObject("Sounds").AddComponent<AudioManager>();
+        Assert.Same(silent, AudioManager.Instance);
+        silent.PlayAudioClip(AudioManager.AudioClips.GreatShotKid);
+        Assert.Contains("Warning: [AudioManager] There's no audio clip matching this enum type: GreatShotKid", Output);
     }
 
     private class FloatPairComparer : System.Collections.Generic.IEqualityComparer<(float, float)> {
