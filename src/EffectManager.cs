@@ -54,7 +54,7 @@ public class EffectManager : MonoBehaviour
                     GameObject singleton = Instantiate(Resources.Load("EffectManager"), Vector3.zero, Quaternion.identity) as GameObject; // --> if you have your instance somewhere in a prefab.
                     
                     // Override singleton object name
-                    singleton.name = "[singleton] Music Manager";
+                    singleton.name = "[singleton] Effect Manager";
 
                     _instance = singleton.GetComponent<EffectManager>();
 

@@ -390,6 +390,7 @@ public class GameTests : SceneTest {
     [Fact]
     public void Explosions_ShowPooledEffectsFor0point85s_AndChainsSpreadThem() {
         Run("1");
+        Assert.Equal("[singleton] Effect Manager", EffectManager.Instance.name);
         EffectManager.Instance.SpawnExplosionEffect(new Vector2(1, 2), 3f);
         Animator blast = Explosions.Single();
         Assert.Equal((1f, 2f, 3f), (blast.transform.position.x, blast.transform.position.y, blast.transform.localScale.x));
