@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine {
     public enum KeyCode {
-        None, Return, Escape, Space, P, A, D, W, UpArrow, LeftArrow, RightArrow, Menu, Mouse0
+        Return, Escape, Space, P, A, D, W, UpArrow, LeftArrow, RightArrow, Menu, Mouse0
     }
 
     public static class Input {

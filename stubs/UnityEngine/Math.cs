@@ -40,7 +40,6 @@ namespace UnityEngine {
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => a * d;
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
@@ -86,7 +85,7 @@ namespace UnityEngine {
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
-        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+        private static Quaternion Multiply(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
             a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
             a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w,
@@ -94,9 +93,8 @@ namespace UnityEngine {
 
         public static Quaternion Euler(float x, float y, float z) {
             float hx = x * Mathf.Deg2Rad / 2, hy = y * Mathf.Deg2Rad / 2, hz = z * Mathf.Deg2Rad / 2;
-            return new Quaternion(0, MathF.Sin(hy), 0, MathF.Cos(hy))
-                * new Quaternion(MathF.Sin(hx), 0, 0, MathF.Cos(hx))
-                * new Quaternion(0, 0, MathF.Sin(hz), MathF.Cos(hz));
+            return Multiply(Multiply(new Quaternion(0, MathF.Sin(hy), 0, MathF.Cos(hy)),
+                new Quaternion(MathF.Sin(hx), 0, 0, MathF.Cos(hx))), new Quaternion(0, 0, MathF.Sin(hz), MathF.Cos(hz)));
         }
 
         /// <summary>The angles, each in 0..360, that Euler turns back into this rotation.</summary>
