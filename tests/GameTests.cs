@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -257,9 +258,8 @@ public class GameTests : SceneTest {
 
         Enemies.SpawnEnemy(EnemyType.TieFighter_Formation_V, AiType.Kamikaze);
         float step = Hsw / 4;
-        Assert.Equal(new[] { (0f, 0f), (step, step), (-step, step), (2 * step, 2 * step), (-2 * step, 2 * step) },
-            Enemies.GetAllActiveBasicEnemies().Select(e => ((float)System.Math.Round(e.transform.position.x, 3), (float)System.Math.Round(e.transform.position.y - Hsh - 2, 3)))
-                .Select(p => (p.Item1, p.Item2)).ToArray(), new FloatPairComparer());
+        Assert.Equal(new[] { (0f, 0f), (1f, 1f), (-1f, 1f), (2f, 2f), (-2f, 2f) }, Enemies.GetAllActiveBasicEnemies()
+            .Select(e => (MathF.Round(e.transform.position.x / step, 3), MathF.Round((e.transform.position.y - Hsh - 2) / step, 3))));
         Enemies.DisableAllEnemies();
 
         Enemies.SpawnEnemy(EnemyType.StarDestroyer_Formation_V, AiType.Straight);
@@ -435,10 +435,5 @@ public class GameTests : SceneTest {
         Assert.Same(silent, AudioManager.Instance);
         silent.PlayAudioClip(AudioManager.AudioClips.GreatShotKid);
         Assert.Contains("Warning: [AudioManager] There's no audio clip matching this enum type: GreatShotKid", Output);
-    }
-
-    private class FloatPairComparer : System.Collections.Generic.IEqualityComparer<(float, float)> {
-        public bool Equals((float, float) a, (float, float) b) => System.Math.Abs(a.Item1 - b.Item1) < 0.01f && System.Math.Abs(a.Item2 - b.Item2) < 0.01f;
-        public int GetHashCode((float, float) p) => 0;
     }
 }

@@ -59,7 +59,10 @@ namespace UnityEngine {
         internal static void SendTriggers() {
             foreach (MonoBehaviour b in Engine.Behaviours()) {
                 MethodInfo m = Engine.Method(b.GetType(), "OnTriggerStay2D", typeof(Collider2D));
-                foreach (CircleCollider2D own in m == null ? new List<CircleCollider2D>() : b.gameObject.components.OfType<CircleCollider2D>().ToList()) {
+                if (m == null) {
+                    continue;
+                }
+                foreach (CircleCollider2D own in b.gameObject.components.OfType<CircleCollider2D>().ToList()) {
                     foreach (CircleCollider2D other in Colliders(~0).Where(o => o.gameObject != b.gameObject).ToList()) {
                         if (b.gameObject.activeInHierarchy && other.gameObject.activeInHierarchy && Overlap(other, own.transform.position, own.radius)) {
                             m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, new object[] { other }, null);
