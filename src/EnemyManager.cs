@@ -205,8 +205,7 @@ public class EnemyManager : MonoBehaviour
     /// <returns>Disabled Enemy Game object</returns>
     public BasicEnemy GetAvailableBasicEnemy(BasicEnemy.EnemyType type)
     {
-        // Returns null when every pooled enemy of this type is active; callers that use the result
-        // directly will then throw.
+        // Returns null when every pooled enemy of this type is active.
         BasicEnemy newEnemy = GetEnemyList(type).FirstOrDefault(enemy => !enemy.gameObject.activeSelf);
 
         return newEnemy;
@@ -351,6 +350,8 @@ public class EnemyManager : MonoBehaviour
                 // Only the first free enemy in the list is used, so the lower numbered pool
                 // entries are reused first.
                 BasicEnemy os = GetAvailableBasicEnemy(enemy);
+                if (os == null)
+                    break;
 
                 // Set up enemy stats based off of type
                 os.Setup(EnemyTypeToPrefab(enemy), difficulty);
@@ -397,6 +398,8 @@ public class EnemyManager : MonoBehaviour
 
             case BasicEnemy.EnemyType.DeathStar:
                 BasicEnemy os2 = GetAvailableBasicEnemy(enemy);
+                if (os2 == null)
+                    break;
 
                 // Set up enemy stats based off of type
                 os2.Setup(EnemyTypeToPrefab(enemy), difficulty);
@@ -430,8 +433,8 @@ public class EnemyManager : MonoBehaviour
         // Don't need a formation if there's only one
         if (size == 1)
         {
-            // EXIT FUNCTION THERE IS ONLY ONE OBJECT
-            SpawnEnemy(enemy, ai, difficulty);
+            // EXIT FUNCTION THERE IS ONLY ONE OBJECT (spawned as the single ship of its pool)
+            SpawnEnemy(_enemyDictionary.First(pair => pair.Value == GetEnemyList(enemy)).Key, ai, difficulty);
             return;
         }
 
@@ -491,8 +494,8 @@ public class EnemyManager : MonoBehaviour
         // Don't need a formation if there's only one
         if (size == 1)
         {
-            // EXIT FUNCTION THERE IS ONLY ONE OBJECT
-            SpawnEnemy(enemy, ai, difficulty);
+            // EXIT FUNCTION THERE IS ONLY ONE OBJECT (spawned as the single ship of its pool)
+            SpawnEnemy(_enemyDictionary.First(pair => pair.Value == GetEnemyList(enemy)).Key, ai, difficulty);
             return;
         }
 
@@ -527,7 +530,7 @@ public class EnemyManager : MonoBehaviour
         // Divide the circle up into equal parts based on size
         float spawnGunch = (2f * Mathf.PI) / size;
 
-        for (int i = 0; i < size; i++)
+        for (int i = 0; i < goList.Count; i++)
         {
             // Calculate the position around the circle
             Vector2 position = pivotPos + new Vector2((float)Math.Cos(spawnGunch * i), Mathf.Sin(spawnGunch * i)) * radius;

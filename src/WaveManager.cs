@@ -127,8 +127,8 @@ public class Wave
             return _wsuList;
         }
 
-        // With no squads this returns null, and ProcessWaves then reads Count on it.
-        if (Squads.Length <= 0) { return null; }
+        // With no squads the wave is an empty list, which ProcessWaves passes over.
+        if (Squads.Length <= 0) { return new List<WaveSquadUnit>(); }
 
         var list = new List<WaveSquadUnit>();
         foreach (var wave in Squads)

@@ -274,6 +274,17 @@ public class GameTests : SceneTest {
         Vector2 centre = new Vector2(0, Hsh + 2 + radius);
         Assert.Equal(6, Enemies.GetAllActiveBasicEnemies().Count);
         Assert.All(Enemies.GetAllActiveBasicEnemies(), e => Assert.Equal(radius, ((Vector2)e.transform.position - centre).magnitude, 3));
+        Enemies.DisableAllEnemies();
+
+        Enemies.SpawnEnemy(EnemyType.TieFighter_Formation_V, AiType.Straight, 1, 1);
+        Enemies.SpawnEnemy(EnemyType.StarDestroyer_Formation_O, AiType.Straight, 1, 1);
+        Assert.Equal(2, Enemies.GetAllActiveBasicEnemies().Count);
+        Enemies.SpawnEnemy(EnemyType.StarDestroyer_Formation_O, AiType.Straight, 1, 13);
+        Enemies.SpawnEnemy(EnemyType.StarDestroyer_Formation_O, AiType.Straight);
+        Enemies.SpawnEnemy(EnemyType.StarDestroyer, AiType.Straight);
+        Enemies.SpawnEnemy(EnemyType.DeathStar, AiType.Boss);
+        Enemies.SpawnEnemy(EnemyType.DeathStar, AiType.Boss);
+        Assert.Equal(17, Enemies.GetAllActiveBasicEnemies().Count);
     }
 
     [Fact]
@@ -282,7 +293,7 @@ public class GameTests : SceneTest {
             SpawnInOrder = true, MinDelay = 0.5f, MaxDelay = 0.5f,
             Squads = new[] { new WaveSquad { EnemyType = type, AiType = AiType.Straight, Count = count } }
         };
-        Enemies.GetComponent<WaveManager>().Waves = new[] { Single(EnemyType.TieFighter, 2), Single(EnemyType.TieIntercepter, 1) };
+        Enemies.GetComponent<WaveManager>().Waves = new[] { Single(EnemyType.TieFighter, 2), Single(EnemyType.TieIntercepter, 1), new Wave { Squads = new WaveSquad[0] } };
         StartRound(false);
         Run("175");
         Assert.Empty(Enemies.GetAllActiveBasicEnemies());
@@ -300,7 +311,7 @@ public class GameTests : SceneTest {
         Assert.Equal(3.5f, interceptor.Speed);
 
         interceptor.Health.Damage(100);
-        Run("250");
+        Run("430");
         Assert.NotEmpty(Enemies.GetAllActiveBasicEnemies());
         Assert.All(Enemies.GetAllActiveBasicEnemies(), fighter => Assert.Equal(2.5f * 1.015f, fighter.Speed, 4));
     }

@@ -70,6 +70,10 @@ public class RulesTests : SceneTest {
         Assert.NotEqual(Enumerable.Range(0, 50), list);
         Assert.Equal(Enumerable.Range(0, 50), list.OrderBy(i => i));
         Assert.Null(Helper.GetShuffledList<int>(null));
+        var counts = Enumerable.Range(0, 60000).Select(_ => string.Concat(Helper.GetShuffledList(new List<int> { 0, 1, 2 })))
+            .GroupBy(order => order).Select(orders => orders.Count()).ToList();
+        Assert.Equal(6, counts.Count);
+        Assert.All(counts, count => Assert.InRange(count, 9400, 10600));
 
         Assert.Equal(4, Helper.GetEnmuLength(PlayerVehicle.EngineTier.II));
         Assert.Equal(-1, Helper.GetEnmuLength(3));

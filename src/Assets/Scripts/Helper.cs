@@ -28,7 +28,7 @@ namespace Assets.Scripts {
             }
 
             for (int i = 0; i < myList.Count; i++) {
-                int randomIndex = UnityEngine.Random.Range(0, myList.Count);
+                int randomIndex = UnityEngine.Random.Range(i, myList.Count);
                 if (randomIndex == i) {
                     continue;
                 }
