@@ -143,9 +143,10 @@ public class BasicEnemy : MonoBehaviour
         if (GameManager.Paused)
             return;
 
-        // Death and bounds are checked before movement. Disabling the object does not stop the
-        // rest of this Update from running.
+        // Death and bounds are checked before movement; an enemy turned off there does nothing more.
         CheckSelfDeactivate();
+        if (!gameObject.activeSelf)
+            return;
         ProcessProjectileTicks();
         TickHitColorOverlay();
 
@@ -264,15 +265,14 @@ public class BasicEnemy : MonoBehaviour
         Vector2 currentPosition = transform.position;
         Vector2 wishDir = _playerPosition;
 
-        // Inside 1.8 units of the player's x, the target keeps the player's x and takes a y of
-        // plus or minus HalfScreenWidth, opposite in sign to the player's x. Further out, the
-        // target is the player mirrored across x = 0.
+        // Inside 1.8 units of the player's x, the target is the side edge opposite in sign to the
+        // player's x, at the player's y. Further out, the target is the player mirrored across x = 0.
         if (Mathf.Abs(wishDir.x - currentPosition.x) <= 1.8f) // player > base.origin +- 1.8f
         {
             if (wishDir.x < 0)
-                wishDir = new Vector2(wishDir.x, GameManager.HalfScreenWidth);
+                wishDir = new Vector2(GameManager.HalfScreenWidth, wishDir.y);
             else
-                wishDir = new Vector2(wishDir.x, -GameManager.HalfScreenWidth);
+                wishDir = new Vector2(-GameManager.HalfScreenWidth, wishDir.y);
         }
         else
         {
@@ -615,6 +615,7 @@ public class BasicEnemy : MonoBehaviour
         Damage = (int)(template.Damage * difficulty);
 
         _hitColorOverlayCounter = 0;
+        SpriteRenderer.color = Color.white;
 
         Health.Setup((int)(template.InitialHealth * difficulty));
     }

@@ -41,9 +41,8 @@ public class GameManager : MonoBehaviour
                 _instance = FindObjectOfType<GameManager>();
                 if (_instance == null)
                 {
-                    // Resources.Load returns an asset, not a scene instance; it is not
-                    // instantiated here.
-                    _instance = Resources.Load("GameManager") as GameManager;
+                    // Resources.Load returns the prefab asset, so it is instantiated first.
+                    _instance = (Instantiate(Resources.Load("GameManager")) as GameObject).GetComponent<GameManager>();
                     _instance.gameObject.name = "[Singleton] GameManager";
                     _instance.transform.position = Vector3.zero;
                     _instance.transform.rotation = Quaternion.identity;
